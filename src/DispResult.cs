@@ -1,0 +1,632 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace SDTSimple
+{
+	/// <summary>
+	/// DispResult の概要の説明です。
+	/// </summary>
+	public partial class DispResult : System.Windows.Forms.Form
+	{
+		private System.Windows.Forms.Button buttonClose;
+		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.TextBox textBoxDmin;
+		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.TextBox textBoxDmax;
+		private System.Windows.Forms.Label label3;
+		private System.Windows.Forms.TextBox textBoxKmin;
+		private System.Windows.Forms.Label label4;
+		private System.Windows.Forms.TextBox textBoxKmax;
+		private System.Windows.Forms.Button buttonDDistri;
+		private System.Windows.Forms.Button buttonKDistri;
+		private System.Windows.Forms.Button buttonSave;
+		private System.Windows.Forms.Button buttonReCalc;
+		private System.Windows.Forms.PictureBox pictureBox1;
+		private System.Windows.Forms.RichTextBox richTextBox1;
+		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
+		private System.ComponentModel.Container components = null;
+
+		public double xL,xR;
+		public double yB,yT;
+
+		public DispResult()
+		{
+			//
+			// Windows フォーム デザイナ サポートに必要です。
+			//
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// 使用中のすべてのリソースをクリーンアップします。
+		/// </summary>
+		protected override void Dispose( bool disposing )
+		{
+			if( disposing )
+			{
+                if (components != null) components.Dispose();
+			}
+			base.Dispose( disposing );
+		}
+
+		#region Windows フォーム デザイナで生成されたコード
+		/// <summary>
+		/// デザイナ サポートに必要なメソッドです。
+		/// このメソッドの内容をコード エディタで変更しないでください。
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.buttonClose = new System.Windows.Forms.Button();
+			this.label1 = new System.Windows.Forms.Label();
+			this.textBoxDmin = new System.Windows.Forms.TextBox();
+			this.label2 = new System.Windows.Forms.Label();
+			this.textBoxDmax = new System.Windows.Forms.TextBox();
+			this.label3 = new System.Windows.Forms.Label();
+			this.textBoxKmin = new System.Windows.Forms.TextBox();
+			this.label4 = new System.Windows.Forms.Label();
+			this.textBoxKmax = new System.Windows.Forms.TextBox();
+			this.buttonDDistri = new System.Windows.Forms.Button();
+			this.buttonKDistri = new System.Windows.Forms.Button();
+			this.buttonSave = new System.Windows.Forms.Button();
+			this.buttonReCalc = new System.Windows.Forms.Button();
+			this.pictureBox1 = new System.Windows.Forms.PictureBox();
+			this.richTextBox1 = new System.Windows.Forms.RichTextBox();
+			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+			this.SuspendLayout();
+			// 
+			// buttonClose
+			// 
+			this.buttonClose.Location = new System.Drawing.Point(42, 141);
+			this.buttonClose.Name = "buttonClose";
+			this.buttonClose.Size = new System.Drawing.Size(75, 23);
+			this.buttonClose.TabIndex = 0;
+			this.buttonClose.Text = "Close";
+			this.buttonClose.UseVisualStyleBackColor = true;
+			this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
+			// 
+			// label1
+			// 
+			this.label1.AutoSize = true;
+			this.label1.Location = new System.Drawing.Point(6, 7);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(53, 12);
+			this.label1.TabIndex = 1;
+			this.label1.Text = "d\'(min) = ";
+			// 
+			// textBoxDmin
+			// 
+			this.textBoxDmin.Location = new System.Drawing.Point(56, 2);
+			this.textBoxDmin.Name = "textBoxDmin";
+			this.textBoxDmin.Size = new System.Drawing.Size(61, 19);
+			this.textBoxDmin.TabIndex = 2;
+			this.textBoxDmin.TextChanged += new System.EventHandler(this.textBoxDmin_TextChanged);
+			// 
+			// label2
+			// 
+			this.label2.AutoSize = true;
+			this.label2.Location = new System.Drawing.Point(140, 5);
+			this.label2.Name = "label2";
+			this.label2.Size = new System.Drawing.Size(56, 12);
+			this.label2.TabIndex = 3;
+			this.label2.Text = "d\'(max) = ";
+			// 
+			// textBoxDmax
+			// 
+			this.textBoxDmax.Location = new System.Drawing.Point(193, 2);
+			this.textBoxDmax.Name = "textBoxDmax";
+			this.textBoxDmax.Size = new System.Drawing.Size(75, 19);
+			this.textBoxDmax.TabIndex = 4;
+			this.textBoxDmax.TextChanged += new System.EventHandler(this.textBoxDmax_TextChanged);
+			// 
+			// label3
+			// 
+			this.label3.AutoSize = true;
+			this.label3.Location = new System.Drawing.Point(289, 5);
+			this.label3.Name = "label3";
+			this.label3.Size = new System.Drawing.Size(51, 12);
+			this.label3.TabIndex = 5;
+			this.label3.Text = "k(min) = ";
+			// 
+			// textBoxKmin
+			// 
+			this.textBoxKmin.Location = new System.Drawing.Point(337, 0);
+			this.textBoxKmin.Name = "textBoxKmin";
+			this.textBoxKmin.Size = new System.Drawing.Size(65, 19);
+			this.textBoxKmin.TabIndex = 6;
+			this.textBoxKmin.TextChanged += new System.EventHandler(this.textBoxKmin_TextChanged);
+			// 
+			// label4
+			// 
+			this.label4.AutoSize = true;
+			this.label4.Location = new System.Drawing.Point(437, 7);
+			this.label4.Name = "label4";
+			this.label4.Size = new System.Drawing.Size(54, 12);
+			this.label4.TabIndex = 7;
+			this.label4.Text = "k(max) = ";
+			// 
+			// textBoxKmax
+			// 
+			this.textBoxKmax.Location = new System.Drawing.Point(486, 2);
+			this.textBoxKmax.Name = "textBoxKmax";
+			this.textBoxKmax.Size = new System.Drawing.Size(68, 19);
+			this.textBoxKmax.TabIndex = 8;
+			this.textBoxKmax.TextChanged += new System.EventHandler(this.textBoxKmax_TextChanged);
+			// 
+			// buttonDDistri
+			// 
+			this.buttonDDistri.Location = new System.Drawing.Point(-1, 89);
+			this.buttonDDistri.Name = "buttonDDistri";
+			this.buttonDDistri.Size = new System.Drawing.Size(75, 23);
+			this.buttonDDistri.TabIndex = 9;
+			this.buttonDDistri.Text = "d\'-distri";
+			this.buttonDDistri.UseVisualStyleBackColor = true;
+			this.buttonDDistri.Click += new System.EventHandler(this.buttonDDistri_Click);
+			// 
+			// buttonKDistri
+			// 
+			this.buttonKDistri.Location = new System.Drawing.Point(91, 89);
+			this.buttonKDistri.Name = "buttonKDistri";
+			this.buttonKDistri.Size = new System.Drawing.Size(75, 23);
+			this.buttonKDistri.TabIndex = 10;
+			this.buttonKDistri.Text = "k-distri";
+			this.buttonKDistri.UseVisualStyleBackColor = true;
+			this.buttonKDistri.Click += new System.EventHandler(this.buttonKDistri_Click);
+			// 
+			// buttonSave
+			// 
+			this.buttonSave.Location = new System.Drawing.Point(91, 49);
+			this.buttonSave.Name = "buttonSave";
+			this.buttonSave.Size = new System.Drawing.Size(75, 23);
+			this.buttonSave.TabIndex = 11;
+			this.buttonSave.Text = "Save";
+			this.buttonSave.UseVisualStyleBackColor = true;
+			this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
+			// 
+			// buttonReCalc
+			// 
+			this.buttonReCalc.Location = new System.Drawing.Point(-1, 49);
+			this.buttonReCalc.Name = "buttonReCalc";
+			this.buttonReCalc.Size = new System.Drawing.Size(75, 23);
+			this.buttonReCalc.TabIndex = 12;
+			this.buttonReCalc.Text = "Re-Calc";
+			this.buttonReCalc.UseVisualStyleBackColor = true;
+			this.buttonReCalc.Click += new System.EventHandler(this.buttonReCalc_Click);
+			// 
+			// pictureBox1
+			// 
+			this.pictureBox1.Location = new System.Drawing.Point(291, 62);
+			this.pictureBox1.Name = "pictureBox1";
+			this.pictureBox1.Size = new System.Drawing.Size(347, 307);
+			this.pictureBox1.TabIndex = 13;
+			this.pictureBox1.TabStop = false;
+			// 
+			// richTextBox1
+			// 
+			this.richTextBox1.Location = new System.Drawing.Point(-1, 182);
+			this.richTextBox1.Name = "richTextBox1";
+			this.richTextBox1.Size = new System.Drawing.Size(167, 215);
+			this.richTextBox1.TabIndex = 14;
+			this.richTextBox1.Text = "";
+			// 
+			// DispResult
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.ClientSize = new System.Drawing.Size(664, 409);
+			this.Controls.Add(this.richTextBox1);
+			this.Controls.Add(this.pictureBox1);
+			this.Controls.Add(this.buttonReCalc);
+			this.Controls.Add(this.buttonSave);
+			this.Controls.Add(this.buttonKDistri);
+			this.Controls.Add(this.buttonDDistri);
+			this.Controls.Add(this.textBoxKmax);
+			this.Controls.Add(this.label4);
+			this.Controls.Add(this.textBoxKmin);
+			this.Controls.Add(this.label3);
+			this.Controls.Add(this.textBoxDmax);
+			this.Controls.Add(this.label2);
+			this.Controls.Add(this.textBoxDmin);
+			this.Controls.Add(this.label1);
+			this.Controls.Add(this.buttonClose);
+			this.Name = "DispResult";
+			this.Text = "Bayesian Data Analysis in SDT; Visual C++ version, by J. Doe, 2009.10";
+			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+
+		}
+		#endregion
+
+		public void InitParams(double dmin, double dmax, double kmin, double kmax)
+		{
+			double kmn, dx, km;
+
+			dx = dmin;
+			textBoxDmin.Text = dx.ToString();
+
+			dx = dmax;
+			textBoxDmax.Text = dx.ToString();
+
+			kmn = kmin;
+			textBoxKmin.Text = kmn.ToString();
+
+			km = kmax;
+			textBoxKmax.Text = km.ToString();
+		}
+
+		public int x_pos(double x) {
+			int xx;
+			// Maps 0..1 onto the pixel range xL..xR and truncates. With width 347, xL = 17.35 and
+			// xR = 329.65, so x = 0.5 gives 173.
+			xx = (int)(xL + x * (xR - xL));
+			return xx;
+		}
+
+		public double y_pos(double y) {
+			double yy;
+			// Screen y grows downward, so y = 0 sits at yB and y = 1 at yT. With height 307, yB =
+			// 276.3 and yT = 61.4, so y = 1.25 gives 7. Values above 1 place the titles over the
+			// plot area.
+			yy = (int)(yB - y * (yB - yT));
+			return yy;
+		}
+
+		unsafe public void DrawD_distri() {
+			int i, ia, ja, up;
+			Graphics gr = null;
+			string str;
+			Font fnt, fn;
+			Pen pn;
+			Brush br;
+			Brush fll = null;
+			int widthF,heightF;
+			double x, sum;
+			int max, count;
+			double ddd,kkk;
+			fnt = null;
+            fn = null;
+            pn = null;
+            br = null;
+			str = null;
+
+			widthF = pictureBox1.Width;
+			heightF = pictureBox1.Height;
+
+			// Each draw replaces the picture box image with a fresh bitmap the size of the box.
+			// That image is what Save writes out.
+			pictureBox1.Image = new Bitmap(widthF, heightF);
+			gr = Graphics.FromImage(pictureBox1.Image);
+
+			fll = new SolidBrush(Color.White);
+			gr.FillRectangle(fll, 0, 0, widthF, heightF);
+
+			// These must be set before any x_pos or y_pos call below, because both read them.
+			xL = 0.05 * widthF;
+			xR = 0.95 * widthF;
+			yB = 0.9 * heightF;
+			yT = 0.2 * heightF;
+
+			pn = new Pen(Color.Black);
+			pn.Width = 2;
+			pn.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.DashCap.Round);
+			gr.DrawLine(pn, x_pos(-0.02), (int)y_pos(0.0), x_pos(1.02), (int)y_pos(0.0));
+			gr.DrawLine(pn, x_pos(0.0), (int)y_pos(0.0), x_pos(0.0), (int)y_pos(-0.02));
+			gr.DrawLine(pn, x_pos(1.0), (int)y_pos(0.0), x_pos(1.0), (int)y_pos(-0.02));
+
+			// Font size equals the pixel height of 0.03 plot units, for example 0.03 * 214.9 ≈ 6.4
+			// with height 307. Text therefore scales with the picture box.
+			fnt = new Font("ＭＳ ゴシック", 
+					   (float)(y_pos(0.0) - y_pos(0.03)));
+			br = new SolidBrush(Color.Black);
+
+			ddd = Module1.fl;
+			str = ddd.ToString("F2");
+			SizeF size2 = gr.MeasureString(str, fnt);
+			// Centres the label under its tick by shifting left half the measured width. y = -0.03
+			// puts it just below the tick ends at -0.02.
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
+
+			ddd = Module1.fk;
+			str = ddd.ToString("F2");
+			SizeF size1 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
+
+			ja = Module1.fg;
+			max = 0;
+			count = 0;
+			up = 0;
+			x = Module1.fn[0];
+			// Search for the narrowest interval: at each lower index max, x is the sum from index
+			// 0 through max. ia walks down from fg, adding values, until the upper tail reaches
+			// 0.05 - x. The pair with the smallest ia - max is kept. The loop stops once the lower
+			// tail alone reaches 0.05.
+			while(x < 0.05) {
+				ia = Module1.fg;
+				sum = Module1.fn[Module1.fg];
+				// With x already at 0.04, the upper tail need only reach 0.01. So the sum together
+				// with the lower tail is 0.05, which leaves about 95% inside.
+				while(sum < 0.05 - x) {
+					ia = ia - 1;
+					sum = sum + Module1.fn[ia];
+				}
+				// Strict comparison, so on a tie in width the earlier, lower start is kept.
+				if(ja > (ia - max)) {
+					count = max;
+					up = ia;
+					ja = up - count;
+				}
+				max = max + 1;
+				x = x + Module1.fn[max];
+			}
+
+			ddd = Module1.kl(count);
+			str = ddd.ToString("F2");
+			SizeF size3 = gr.MeasureString(str, fnt);
+			// Index count divided by fg gives its position on the 0..1 axis, so index fg falls at
+			// the right axis end.
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.fg) - size3.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)count/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)count/(double)Module1.fg), (int)y_pos(-0.02));
+
+			ddd = Module1.kl(up);
+			str = ddd.ToString("F2");
+			SizeF size4 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.fg) - size4.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)up/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)up/(double)Module1.fg), (int)y_pos(-0.02));
+
+			ia = 0;
+			x = Module1.fn[0];
+			// Leaves ia at the first index where the running sum from index 0 reaches 0.5. That
+			// index is labelled and marked as the median.
+			while(x < 0.5) {
+				ia = ia + 1;
+				x = x + Module1.fn[ia];
+			}
+
+			ddd = Module1.kl(ia);
+
+			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.fg), (int)y_pos(-0.02));
+
+			str = ddd.ToString("F2");
+			SizeF size5 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.fg) - size5.Width/2), (float)y_pos(-0.03));
+
+			// Title font is the height of 0.05 units, larger than the tick labels.
+			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
+
+			str = "Posterior Distribution of d'";
+			SizeF size6 = gr.MeasureString(str, fn);
+			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
+
+			kkk = Module1.kl(up);
+			ddd = Module1.kl(ia);
+			x = Module1.kl(count);
+			str = "Median = " + ddd.ToString("F2") + "     " + 
+				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
+			SizeF size7 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
+
+			// The tallest value over indices 0 to fg is the divisor below, so the highest point of
+			// the curve lands at y = 1.
+			x = 0.0;
+			for(i=0; i<(Module1.fg+1); i++) {
+				if(x < Module1.fn[i])
+					x = Module1.fn[i];
+			}
+			pn.Width = 3;
+			// Joins index i to index i+1, so fg segments cover the fg+1 points from the left axis
+			// end to the right.
+			for(i=0; i<Module1.fg; i++) {
+				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+0]/x),
+								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+1]/x)); 
+			}
+		}
+
+		/// <summary>
+		/// Same layout and interval search as DrawD_distri. It reads Module1.fm, fj, fi and km in
+		/// place of fn, fl, fk and kl.
+		/// </summary>
+		unsafe public void DrawK_distri() {
+			int i, ia, ja, up;
+			Graphics gr = null;
+			string str;
+			Font fnt, fn;
+			Pen pn;
+			Brush br;
+			Brush fll = null;
+			int widthF,heightF;
+			double x, sum;
+			int max, count;
+			double ddd,kkk;
+			fnt = null;
+            fn = null;
+            pn = null;
+            br = null;
+			str = null;
+
+			widthF = pictureBox1.Width;
+			heightF = pictureBox1.Height;
+
+			pictureBox1.Image = new Bitmap(widthF, heightF);
+			gr = Graphics.FromImage(pictureBox1.Image);
+
+			fll = new SolidBrush(Color.White);
+			gr.FillRectangle(fll, 0, 0, widthF, heightF);
+
+			xL = 0.05 * widthF;
+			xR = 0.95 * widthF;
+			yB = 0.9 * heightF;
+			yT = 0.2 * heightF;
+
+			pn = new Pen(Color.Black);
+			pn.Width = 2;
+			pn.SetLineCap(System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.LineCap.Round, System.Drawing.Drawing2D.DashCap.Round);
+			gr.DrawLine(pn, x_pos(-0.02), (int)y_pos(0.0), x_pos(1.02), (int)y_pos(0.0));
+			gr.DrawLine(pn, x_pos(0.0), (int)y_pos(0.0), x_pos(0.0), (int)y_pos(-0.02));
+			gr.DrawLine(pn, x_pos(1.0), (int)y_pos(0.0), x_pos(1.0), (int)y_pos(-0.02));
+
+			fnt = new Font("ＭＳ ゴシック", 
+					   (float)(y_pos(0.0) - y_pos(0.03)));
+			br = new SolidBrush(Color.Black);
+
+			ddd = Module1.fj;
+			str = ddd.ToString("F2");
+			SizeF size2 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
+
+			ddd = Module1.fi;
+			str = ddd.ToString("F2");
+			SizeF size1 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
+
+			ja = Module1.fg;
+			max = 0;
+			count = 0;
+			up = 0;
+			x = Module1.fm[0];
+			while(x < 0.05) {
+				ia = Module1.fg;
+				sum = Module1.fm[Module1.fg];
+				while(sum < 0.05 - x) {
+					ia = ia - 1;
+					sum = sum + Module1.fm[ia];
+				}
+				if(ja > (ia - max)) {
+					count = max;
+					up = ia;
+					ja = up - count;
+				}
+				max = max + 1;
+				x = x + Module1.fm[max];
+			}
+
+			ddd = Module1.km(count);
+			str = ddd.ToString("F2");
+			SizeF size3 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.fg) - size3.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)count/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)count/(double)Module1.fg), (int)y_pos(-0.02));
+
+			ddd = Module1.km(up);
+			str = ddd.ToString("F2");
+			SizeF size4 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.fg) - size4.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)up/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)up/(double)Module1.fg), (int)y_pos(-0.02));
+
+			ia = 0;
+			x = Module1.fm[0];
+			while(x < 0.5) {
+				ia = ia + 1;
+				x = x + Module1.fm[ia];
+			}
+
+			ddd = Module1.km(ia);
+
+			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.fg), (int)y_pos(-0.02));
+
+			str = ddd.ToString("F2");
+			SizeF size5 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.fg) - size5.Width/2), (float)y_pos(-0.03));
+
+			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
+
+			str = "Posterior Distribution of k";
+			SizeF size6 = gr.MeasureString(str, fn);
+			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
+
+			kkk = Module1.km(up);
+			ddd = Module1.km(ia);
+			x = Module1.km(count);
+			str = "Median = " + ddd.ToString("F2") + "     " + 
+				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
+			SizeF size7 = gr.MeasureString(str, fnt);
+			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
+
+			x = 0.0;
+			for(i=0; i<(Module1.fg+1); i++) {
+				if(x < Module1.fm[i])
+					x = Module1.fm[i];
+			}
+			pn.Width = 3;
+			for(i=0; i<Module1.fg; i++) {
+				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+0]/x),
+								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+1]/x)); 
+			}
+		}
+
+		private void buttonClose_Click(object sender, System.EventArgs e)
+		{
+			// Ends the whole application, not just this window.
+			Application.Exit();
+		}
+
+		private void buttonDDistri_Click(object sender, System.EventArgs e)
+		{
+			DrawD_distri();
+		}
+
+		private void buttonKDistri_Click(object sender, System.EventArgs e)
+		{
+			DrawK_distri();
+		}
+
+		/// <summary>
+		/// Any edit to a range disables plotting and saving until Re-Calc is pressed.
+		/// </summary>
+		private void textBoxDmin_TextChanged(object sender, System.EventArgs e)
+		{
+			buttonReCalc.Enabled = true;
+			buttonDDistri.Enabled = false;
+			buttonKDistri.Enabled = false;
+			buttonSave.Enabled = false;
+		}
+
+		private void textBoxDmax_TextChanged(object sender, System.EventArgs e)
+		{
+			buttonReCalc.Enabled = true;
+			buttonDDistri.Enabled = false;
+			buttonKDistri.Enabled = false;
+			buttonSave.Enabled = false;
+		}
+
+		private void textBoxKmin_TextChanged(object sender, System.EventArgs e)
+		{
+			buttonReCalc.Enabled = true;
+			buttonDDistri.Enabled = false;
+			buttonKDistri.Enabled = false;
+			buttonSave.Enabled = false;
+		}
+
+		private void textBoxKmax_TextChanged(object sender, System.EventArgs e)
+		{
+			buttonReCalc.Enabled = true;
+			buttonDDistri.Enabled = false;
+			buttonKDistri.Enabled = false;
+			buttonSave.Enabled = false;
+		}
+
+		private void buttonReCalc_Click(object sender, System.EventArgs e)
+		{
+			// Double.Parse uses the current culture and throws on text it cannot read. The four
+			// values are stored before do_calc runs.
+			Module1.fl = Double.Parse(textBoxDmin.Text);
+			Module1.fk = Double.Parse(textBoxDmax.Text);
+			Module1.fj = Double.Parse(textBoxKmin.Text);
+			Module1.fi = Double.Parse(textBoxKmax.Text);
+			do_calc();
+		}
+
+		private void buttonSave_Click(object sender, System.EventArgs e)
+		{
+			saveFileDialog1.Title = "File name ?";
+			// A wildcard name with the filter limits the dialog to .bmp files.
+			saveFileDialog1.FileName = "*.bmp";
+			saveFileDialog1.Filter = "Bitmap file (*.bmp)|*.bmp";
+			if(saveFileDialog1.ShowDialog() == DialogResult.Cancel)
+				return;
+			pictureBox1.Image.Save(saveFileDialog1.FileName);
+			MessageBox.Show("File<" + saveFileDialog1.FileName + "> was saved.");
+		}
+	}
+}
