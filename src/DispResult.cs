@@ -617,6 +617,56 @@ namespace SDTSimple
 			do_calc();
 		}
 
+		/// <summary>
+		/// Posterior of (d', k) on the (fg+1) x (fg+1) grid under the equal-variance Gaussian model
+		/// with a flat prior: P(yes | signal) = Φ(d' - k), P(yes | noise) = Φ(-k), binomial
+		/// likelihood of the counts. Its sums over k and over d' go to fn and fm.
+		/// </summary>
+		public void do_calc()
+		{
+			int i, j;
+			double d, k, p, max, sum;
+			double[,] lg = new double[Module1.fg + 1, Module1.fg + 1];
+
+			// Log likelihood at each grid point; 1 - Φ(x) is taken as Φ(-x).
+			max = Double.NegativeInfinity;
+			for(i=0; i<=Module1.fg; i++) {
+				d = Module1.kl(i);
+				for(j=0; j<=Module1.fg; j++) {
+					k = Module1.km(j);
+					lg[i, j] = Module1.hits * Math.Log(Module1.phi(d - k))
+						+ (Module1.signalTrials - Module1.hits) * Math.Log(Module1.phi(k - d))
+						+ Module1.falseAlarms * Math.Log(Module1.phi(-k))
+						+ (Module1.noiseTrials - Module1.falseAlarms) * Math.Log(Module1.phi(k));
+					if(max < lg[i, j])
+						max = lg[i, j];
+				}
+			}
+
+			// Subtracting the largest log before exp keeps hundreds of trials from underflowing.
+			Array.Clear(Module1.fn, 0, Module1.fg + 1);
+			Array.Clear(Module1.fm, 0, Module1.fg + 1);
+			sum = 0.0;
+			for(i=0; i<=Module1.fg; i++) {
+				for(j=0; j<=Module1.fg; j++) {
+					p = Math.Exp(lg[i, j] - max);
+					Module1.fn[i] += p;
+					Module1.fm[j] += p;
+					sum += p;
+				}
+			}
+			for(i=0; i<=Module1.fg; i++) {
+				Module1.fn[i] /= sum;
+				Module1.fm[i] /= sum;
+			}
+
+			buttonReCalc.Enabled = false;
+			buttonDDistri.Enabled = true;
+			buttonKDistri.Enabled = true;
+			buttonSave.Enabled = true;
+			DrawD_distri();
+		}
+
 		private void buttonSave_Click(object sender, System.EventArgs e)
 		{
 			saveFileDialog1.Title = "File name ?";
