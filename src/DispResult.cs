@@ -675,7 +675,7 @@ namespace SDTSimple
 			saveFileDialog1.Filter = "Bitmap file (*.bmp)|*.bmp";
 			if(saveFileDialog1.ShowDialog() == DialogResult.Cancel)
 				return;
-			pictureBox1.Image.Save(saveFileDialog1.FileName);
+			pictureBox1.Image.Save(saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
 			MessageBox.Show("File<" + saveFileDialog1.FileName + "> was saved.");
 		}
 	}

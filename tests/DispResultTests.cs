@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
@@ -106,6 +107,46 @@ namespace SDTSimple.Tests
 				Click(name);
 				Assert.NotNull(Picture().Image);
 			}
+		}
+
+		// Fills the file name box, if any, and returns the Save or OK button of an open window.
+		private static Button Answer(Control window, string path)
+		{
+			Button found = null;
+			foreach(Control c in window.Controls) {
+				if(c is ComboBox && c.Text == "*.bmp")
+					c.Text = path;
+				else if(c is Button && (c.Text == "Save" || c.Text == "OK"))
+					found = (Button)c;
+				else if(found == null)
+					found = Answer(c, path);
+			}
+			return found;
+		}
+
+		[Fact]
+		public void SaveWritesABitmapFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "sdtsimple-test.bmp");
+			File.Delete(path);
+			Click("buttonReCalc");
+
+			// The file dialog and then the message box are modal: a timer answers each in turn,
+			// through the controls of the window that is open over the form.
+			Timer timer = new Timer();
+			timer.Interval = 200;
+			timer.Tick += delegate {
+				Form open = Application.OpenForms[Application.OpenForms.Count - 1];
+				Button button = open == form ? null : Answer(open, path);
+				if(button != null)
+					button.PerformClick();
+			};
+			timer.Start();
+			Click("buttonSave");
+			timer.Dispose();
+
+			byte[] data = File.ReadAllBytes(path);
+			Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(data, 0, 2));
 		}
 	}
 }
