@@ -297,11 +297,14 @@ namespace SDTSimple
 
 			// Each draw replaces the picture box image with a fresh bitmap the size of the box.
 			// That image is what Save writes out.
+			if(pictureBox1.Image != null)
+				pictureBox1.Image.Dispose();
 			pictureBox1.Image = new Bitmap(widthF, heightF);
 			gr = Graphics.FromImage(pictureBox1.Image);
 
 			fll = new SolidBrush(Color.White);
 			gr.FillRectangle(fll, 0, 0, widthF, heightF);
+			fll.Dispose();
 
 			// These must be set before any x_pos or y_pos call below, because both read them.
 			xL = 0.05 * widthF;
@@ -422,6 +425,11 @@ namespace SDTSimple
 				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+0]/x),
 								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+1]/x)); 
 			}
+			gr.Dispose();
+			pn.Dispose();
+			fnt.Dispose();
+			fn.Dispose();
+			br.Dispose();
 		}
 
 		/// <summary>
@@ -449,11 +457,14 @@ namespace SDTSimple
 			widthF = pictureBox1.Width;
 			heightF = pictureBox1.Height;
 
+			if(pictureBox1.Image != null)
+				pictureBox1.Image.Dispose();
 			pictureBox1.Image = new Bitmap(widthF, heightF);
 			gr = Graphics.FromImage(pictureBox1.Image);
 
 			fll = new SolidBrush(Color.White);
 			gr.FillRectangle(fll, 0, 0, widthF, heightF);
+			fll.Dispose();
 
 			xL = 0.05 * widthF;
 			xR = 0.95 * widthF;
@@ -553,6 +564,11 @@ namespace SDTSimple
 				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+0]/x),
 								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+1]/x)); 
 			}
+			gr.Dispose();
+			pn.Dispose();
+			fnt.Dispose();
+			fn.Dispose();
+			br.Dispose();
 		}
 
 		private void buttonClose_Click(object sender, System.EventArgs e)
@@ -608,12 +624,15 @@ namespace SDTSimple
 
 		private void buttonReCalc_Click(object sender, System.EventArgs e)
 		{
-			// Double.Parse uses the current culture and throws on text it cannot read. The four
-			// values are stored before do_calc runs.
-			Module1.fl = Double.Parse(textBoxDmin.Text);
-			Module1.fk = Double.Parse(textBoxDmax.Text);
-			Module1.fj = Double.Parse(textBoxKmin.Text);
-			Module1.fi = Double.Parse(textBoxKmax.Text);
+			// Double.TryParse uses the current culture. The four values are stored before do_calc
+			// runs; a box it cannot read is reported instead, and nothing is computed.
+			if(!Double.TryParse(textBoxDmin.Text, out Module1.fl)
+				|| !Double.TryParse(textBoxDmax.Text, out Module1.fk)
+				|| !Double.TryParse(textBoxKmin.Text, out Module1.fj)
+				|| !Double.TryParse(textBoxKmax.Text, out Module1.fi)) {
+				MessageBox.Show("Each range must be a number.");
+				return;
+			}
 			do_calc();
 		}
 

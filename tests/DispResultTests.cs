@@ -96,6 +96,12 @@ namespace SDTSimple.Tests
 
 			Assert.True(Enabled("buttonReCalc"));
 			Assert.False(Enabled("buttonDDistri") || Enabled("buttonKDistri") || Enabled("buttonSave"));
+
+			// A range that is not a number is reported, and Re-Calc stays to be pressed again.
+			form.Controls["textBoxDmin"].Text = "";
+			ClickAnswering("buttonReCalc", null);
+			Assert.True(Enabled("buttonReCalc"));
+			Assert.False(Enabled("buttonDDistri"));
 		}
 
 		[Fact]
@@ -124,15 +130,10 @@ namespace SDTSimple.Tests
 			return found;
 		}
 
-		[Fact]
-		public void SaveWritesABitmapFile()
+		// The file dialog and the message box are modal: a timer answers each in turn, through
+		// the controls of the window that is open over the form.
+		private void ClickAnswering(string name, string path)
 		{
-			string path = Path.Combine(Path.GetTempPath(), "sdtsimple-test.bmp");
-			File.Delete(path);
-			Click("buttonReCalc");
-
-			// The file dialog and then the message box are modal: a timer answers each in turn,
-			// through the controls of the window that is open over the form.
 			Timer timer = new Timer();
 			timer.Interval = 200;
 			timer.Tick += delegate {
@@ -142,8 +143,18 @@ namespace SDTSimple.Tests
 					button.PerformClick();
 			};
 			timer.Start();
-			Click("buttonSave");
+			Click(name);
 			timer.Dispose();
+		}
+
+		[Fact]
+		public void SaveWritesABitmapFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "sdtsimple-test.bmp");
+			File.Delete(path);
+			Click("buttonReCalc");
+
+			ClickAnswering("buttonSave", path);
 
 			byte[] data = File.ReadAllBytes(path);
 			Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(data, 0, 2));
