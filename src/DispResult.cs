@@ -325,35 +325,35 @@ namespace SDTSimple
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
-			ddd = Module1.fl;
+			ddd = Module1.dMin;
 			str = ddd.ToString("F2");
 			SizeF size2 = gr.MeasureString(str, fnt);
 			// Centres the label under its tick by shifting left half the measured width. y = -0.03
 			// puts it just below the tick ends at -0.02.
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
 
-			ddd = Module1.fk;
+			ddd = Module1.dMax;
 			str = ddd.ToString("F2");
 			SizeF size1 = gr.MeasureString(str, fnt);
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
 
-			ja = Module1.fg;
+			ja = Module1.gridSteps;
 			max = 0;
 			count = 0;
 			up = 0;
-			x = Module1.fn[0];
+			x = Module1.dPosterior[0];
 			// Search for the narrowest interval: at each lower index max, x is the sum from index
-			// 0 through max. ia walks down from fg, adding values, until the upper tail reaches
+			// 0 through max. ia walks down from gridSteps, adding values, until the upper tail reaches
 			// 0.05 - x. The pair with the smallest ia - max is kept. The loop stops once the lower
 			// tail alone reaches 0.05.
 			while(x < 0.05) {
-				ia = Module1.fg;
-				sum = Module1.fn[Module1.fg];
+				ia = Module1.gridSteps;
+				sum = Module1.dPosterior[Module1.gridSteps];
 				// With x already at 0.04, the upper tail need only reach 0.01. So the sum together
 				// with the lower tail is 0.05, which leaves about 95% inside.
 				while(sum < 0.05 - x) {
 					ia = ia - 1;
-					sum = sum + Module1.fn[ia];
+					sum = sum + Module1.dPosterior[ia];
 				}
 				// Strict comparison, so on a tie in width the earlier, lower start is kept.
 				if(ja > (ia - max)) {
@@ -362,39 +362,39 @@ namespace SDTSimple
 					ja = up - count;
 				}
 				max = max + 1;
-				x = x + Module1.fn[max];
+				x = x + Module1.dPosterior[max];
 			}
 
-			ddd = Module1.kl(count);
+			ddd = Module1.dValue(count);
 			str = ddd.ToString("F2");
 			SizeF size3 = gr.MeasureString(str, fnt);
-			// Index count divided by fg gives its position on the 0..1 axis, so index fg falls at
+			// Index count divided by gridSteps gives its position on the 0..1 axis, so index gridSteps falls at
 			// the right axis end.
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.fg) - size3.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)count/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)count/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.gridSteps) - size3.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.kl(up);
+			ddd = Module1.dValue(up);
 			str = ddd.ToString("F2");
 			SizeF size4 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.fg) - size4.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)up/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)up/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.gridSteps) - size4.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
-			x = Module1.fn[0];
+			x = Module1.dPosterior[0];
 			// Leaves ia at the first index where the running sum from index 0 reaches 0.5. That
 			// index is labelled and marked as the median.
 			while(x < 0.5) {
 				ia = ia + 1;
-				x = x + Module1.fn[ia];
+				x = x + Module1.dPosterior[ia];
 			}
 
-			ddd = Module1.kl(ia);
+			ddd = Module1.dValue(ia);
 
-			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			str = ddd.ToString("F2");
 			SizeF size5 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.fg) - size5.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - size5.Width/2), (float)y_pos(-0.03));
 
 			// Title font is the height of 0.05 units, larger than the tick labels.
 			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
@@ -403,27 +403,27 @@ namespace SDTSimple
 			SizeF size6 = gr.MeasureString(str, fn);
 			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
 
-			kkk = Module1.kl(up);
-			ddd = Module1.kl(ia);
-			x = Module1.kl(count);
+			kkk = Module1.dValue(up);
+			ddd = Module1.dValue(ia);
+			x = Module1.dValue(count);
 			str = "Median = " + ddd.ToString("F2") + "     " + 
 				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
 			SizeF size7 = gr.MeasureString(str, fnt);
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
 
-			// The tallest value over indices 0 to fg is the divisor below, so the highest point of
+			// The tallest value over indices 0 to gridSteps is the divisor below, so the highest point of
 			// the curve lands at y = 1.
 			x = 0.0;
-			for(i=0; i<(Module1.fg+1); i++) {
-				if(x < Module1.fn[i])
-					x = Module1.fn[i];
+			for(i=0; i<(Module1.gridSteps+1); i++) {
+				if(x < Module1.dPosterior[i])
+					x = Module1.dPosterior[i];
 			}
 			pn.Width = 3;
-			// Joins index i to index i+1, so fg segments cover the fg+1 points from the left axis
+			// Joins index i to index i+1, so gridSteps segments cover the gridSteps+1 points from the left axis
 			// end to the right.
-			for(i=0; i<Module1.fg; i++) {
-				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+0]/x),
-								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fn[i+1]/x)); 
+			for(i=0; i<Module1.gridSteps; i++) {
+				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.gridSteps), (int)y_pos((double)Module1.dPosterior[i+0]/x),
+								x_pos((double)(i+1)/(double)Module1.gridSteps), (int)y_pos((double)Module1.dPosterior[i+1]/x)); 
 			}
 			gr.Dispose();
 			pn.Dispose();
@@ -433,8 +433,8 @@ namespace SDTSimple
 		}
 
 		/// <summary>
-		/// Same layout and interval search as DrawD_distri. It reads Module1.fm, fj, fi and km in
-		/// place of fn, fl, fk and kl.
+		/// Same layout and interval search as DrawD_distri. It reads Module1.kPosterior, kMin, kMax and kValue in
+		/// place of dPosterior, dMin, dMax and dValue.
 		/// </summary>
 		unsafe public void DrawK_distri() {
 			int i, ia, ja, up;
@@ -482,27 +482,27 @@ namespace SDTSimple
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
-			ddd = Module1.fj;
+			ddd = Module1.kMin;
 			str = ddd.ToString("F2");
 			SizeF size2 = gr.MeasureString(str, fnt);
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
 
-			ddd = Module1.fi;
+			ddd = Module1.kMax;
 			str = ddd.ToString("F2");
 			SizeF size1 = gr.MeasureString(str, fnt);
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
 
-			ja = Module1.fg;
+			ja = Module1.gridSteps;
 			max = 0;
 			count = 0;
 			up = 0;
-			x = Module1.fm[0];
+			x = Module1.kPosterior[0];
 			while(x < 0.05) {
-				ia = Module1.fg;
-				sum = Module1.fm[Module1.fg];
+				ia = Module1.gridSteps;
+				sum = Module1.kPosterior[Module1.gridSteps];
 				while(sum < 0.05 - x) {
 					ia = ia - 1;
-					sum = sum + Module1.fm[ia];
+					sum = sum + Module1.kPosterior[ia];
 				}
 				if(ja > (ia - max)) {
 					count = max;
@@ -510,35 +510,35 @@ namespace SDTSimple
 					ja = up - count;
 				}
 				max = max + 1;
-				x = x + Module1.fm[max];
+				x = x + Module1.kPosterior[max];
 			}
 
-			ddd = Module1.km(count);
+			ddd = Module1.kValue(count);
 			str = ddd.ToString("F2");
 			SizeF size3 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.fg) - size3.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)count/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)count/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.gridSteps) - size3.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.km(up);
+			ddd = Module1.kValue(up);
 			str = ddd.ToString("F2");
 			SizeF size4 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.fg) - size4.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)up/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)up/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.gridSteps) - size4.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
-			x = Module1.fm[0];
+			x = Module1.kPosterior[0];
 			while(x < 0.5) {
 				ia = ia + 1;
-				x = x + Module1.fm[ia];
+				x = x + Module1.kPosterior[ia];
 			}
 
-			ddd = Module1.km(ia);
+			ddd = Module1.kValue(ia);
 
-			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.fg), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.fg), (int)y_pos(-0.02));
+			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			str = ddd.ToString("F2");
 			SizeF size5 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.fg) - size5.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - size5.Width/2), (float)y_pos(-0.03));
 
 			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
 
@@ -546,23 +546,23 @@ namespace SDTSimple
 			SizeF size6 = gr.MeasureString(str, fn);
 			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
 
-			kkk = Module1.km(up);
-			ddd = Module1.km(ia);
-			x = Module1.km(count);
+			kkk = Module1.kValue(up);
+			ddd = Module1.kValue(ia);
+			x = Module1.kValue(count);
 			str = "Median = " + ddd.ToString("F2") + "     " + 
 				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
 			SizeF size7 = gr.MeasureString(str, fnt);
 			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
 
 			x = 0.0;
-			for(i=0; i<(Module1.fg+1); i++) {
-				if(x < Module1.fm[i])
-					x = Module1.fm[i];
+			for(i=0; i<(Module1.gridSteps+1); i++) {
+				if(x < Module1.kPosterior[i])
+					x = Module1.kPosterior[i];
 			}
 			pn.Width = 3;
-			for(i=0; i<Module1.fg; i++) {
-				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+0]/x),
-								x_pos((double)(i+1)/(double)Module1.fg), (int)y_pos((double)Module1.fm[i+1]/x)); 
+			for(i=0; i<Module1.gridSteps; i++) {
+				gr.DrawLine(pn, x_pos((double)(i+0)/(double)Module1.gridSteps), (int)y_pos((double)Module1.kPosterior[i+0]/x),
+								x_pos((double)(i+1)/(double)Module1.gridSteps), (int)y_pos((double)Module1.kPosterior[i+1]/x)); 
 			}
 			gr.Dispose();
 			pn.Dispose();
@@ -626,10 +626,10 @@ namespace SDTSimple
 		{
 			// Double.TryParse uses the current culture. The four values are stored before do_calc
 			// runs; a box it cannot read is reported instead, and nothing is computed.
-			if(!Double.TryParse(textBoxDmin.Text, out Module1.fl)
-				|| !Double.TryParse(textBoxDmax.Text, out Module1.fk)
-				|| !Double.TryParse(textBoxKmin.Text, out Module1.fj)
-				|| !Double.TryParse(textBoxKmax.Text, out Module1.fi)) {
+			if(!Double.TryParse(textBoxDmin.Text, out Module1.dMin)
+				|| !Double.TryParse(textBoxDmax.Text, out Module1.dMax)
+				|| !Double.TryParse(textBoxKmin.Text, out Module1.kMin)
+				|| !Double.TryParse(textBoxKmax.Text, out Module1.kMax)) {
 				MessageBox.Show("Each range must be a number.");
 				return;
 			}
@@ -637,22 +637,23 @@ namespace SDTSimple
 		}
 
 		/// <summary>
-		/// Posterior of (d', k) on the (fg+1) x (fg+1) grid under the equal-variance Gaussian model
-		/// with a flat prior: P(yes | signal) = Φ(d' - k), P(yes | noise) = Φ(-k), binomial
-		/// likelihood of the counts. Its sums over k and over d' go to fn and fm.
+		/// Posterior of (d', k) on the (gridSteps+1) x (gridSteps+1) grid under the equal-variance
+		/// Gaussian model with a flat prior: P(yes | signal) = Φ(d' - k), P(yes | noise) = Φ(-k),
+		/// binomial likelihood of the counts. Its sums over k and over d' go to dPosterior and
+		/// kPosterior.
 		/// </summary>
 		public void do_calc()
 		{
 			int i, j;
 			double d, k, p, max, sum;
-			double[,] lg = new double[Module1.fg + 1, Module1.fg + 1];
+			double[,] lg = new double[Module1.gridSteps + 1, Module1.gridSteps + 1];
 
 			// Log likelihood at each grid point; 1 - Φ(x) is taken as Φ(-x).
 			max = Double.NegativeInfinity;
-			for(i=0; i<=Module1.fg; i++) {
-				d = Module1.kl(i);
-				for(j=0; j<=Module1.fg; j++) {
-					k = Module1.km(j);
+			for(i=0; i<=Module1.gridSteps; i++) {
+				d = Module1.dValue(i);
+				for(j=0; j<=Module1.gridSteps; j++) {
+					k = Module1.kValue(j);
 					lg[i, j] = Module1.hits * Math.Log(Module1.phi(d - k))
 						+ (Module1.signalTrials - Module1.hits) * Math.Log(Module1.phi(k - d))
 						+ Module1.falseAlarms * Math.Log(Module1.phi(-k))
@@ -663,20 +664,20 @@ namespace SDTSimple
 			}
 
 			// Subtracting the largest log before exp keeps hundreds of trials from underflowing.
-			Array.Clear(Module1.fn, 0, Module1.fg + 1);
-			Array.Clear(Module1.fm, 0, Module1.fg + 1);
+			Array.Clear(Module1.dPosterior, 0, Module1.gridSteps + 1);
+			Array.Clear(Module1.kPosterior, 0, Module1.gridSteps + 1);
 			sum = 0.0;
-			for(i=0; i<=Module1.fg; i++) {
-				for(j=0; j<=Module1.fg; j++) {
+			for(i=0; i<=Module1.gridSteps; i++) {
+				for(j=0; j<=Module1.gridSteps; j++) {
 					p = Math.Exp(lg[i, j] - max);
-					Module1.fn[i] += p;
-					Module1.fm[j] += p;
+					Module1.dPosterior[i] += p;
+					Module1.kPosterior[j] += p;
 					sum += p;
 				}
 			}
-			for(i=0; i<=Module1.fg; i++) {
-				Module1.fn[i] /= sum;
-				Module1.fm[i] /= sum;
+			for(i=0; i<=Module1.gridSteps; i++) {
+				Module1.dPosterior[i] /= sum;
+				Module1.kPosterior[i] /= sum;
 			}
 
 			buttonReCalc.Enabled = false;

@@ -4,27 +4,27 @@ namespace SDTSimple
 {
 	/// <summary>
 	/// Data shared by the start and the results window: the counts, the ranges of d' and k, and
-	/// the posterior of each on a grid of fg steps.
+	/// the posterior of each on a grid of gridSteps steps.
 	/// </summary>
 	public static class Module1
 	{
 		public static int hits, signalTrials, falseAlarms, noiseTrials;
 
-		// d' runs from fl to fk, k from fj to fi.
-		public static double fl, fk, fj, fi;
+		// d' runs from dMin to dMax, k from kMin to kMax.
+		public static double dMin, dMax, kMin, kMax;
 
-		public const int fg = 100;
+		public const int gridSteps = 100;
 
-		// Posterior of d' (fn) and of k (fm) at grid points 0..fg, each summing to 1.
-		public static double[] fn = new double[fg + 1];
-		public static double[] fm = new double[fg + 1];
+		// Posterior of d' and of k at grid points 0..gridSteps, each summing to 1.
+		public static double[] dPosterior = new double[gridSteps + 1];
+		public static double[] kPosterior = new double[gridSteps + 1];
 
-		public static double kl(int i) {
-			return fl + (fk - fl) * i / fg;
+		public static double dValue(int i) {
+			return dMin + (dMax - dMin) * i / gridSteps;
 		}
 
-		public static double km(int i) {
-			return fj + (fi - fj) * i / fg;
+		public static double kValue(int i) {
+			return kMin + (kMax - kMin) * i / gridSteps;
 		}
 
 		/// <summary>

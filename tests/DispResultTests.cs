@@ -59,9 +59,9 @@ namespace SDTSimple.Tests
 
 			Click("buttonReCalc");
 
-			double step = 6.0 / Module1.fg;
-			Assert.InRange(Module1.kl(Median(Module1.fn)), 1.68 - 2 * step, 1.68 + 2 * step);
-			Assert.InRange(Module1.km(Median(Module1.fm)), 0.84 - 2 * step, 0.84 + 2 * step);
+			double step = 6.0 / Module1.gridSteps;
+			Assert.InRange(Module1.dValue(Median(Module1.dPosterior)), 1.68 - 2 * step, 1.68 + 2 * step);
+			Assert.InRange(Module1.kValue(Median(Module1.kPosterior)), 0.84 - 2 * step, 0.84 + 2 * step);
 			Assert.True(Enabled("buttonDDistri") && Enabled("buttonKDistri") && Enabled("buttonSave"));
 			Assert.False(Enabled("buttonReCalc"));
 			Assert.NotNull(Picture().Image);
@@ -76,8 +76,8 @@ namespace SDTSimple.Tests
 			Module1.noiseTrials = 1000;
 			Click("buttonReCalc");
 
-			Assert.InRange(Module1.kl(Median(Module1.fn)), 1.56, 1.80);
-			Assert.InRange(Module1.km(Median(Module1.fm)), 0.75, 0.95);
+			Assert.InRange(Module1.dValue(Median(Module1.dPosterior)), 1.56, 1.80);
+			Assert.InRange(Module1.kValue(Median(Module1.kPosterior)), 0.75, 0.95);
 		}
 
 		[Fact]
