@@ -275,42 +275,42 @@ namespace SDTSimple
 		}
 
 		unsafe public void DrawD_distri() {
-			int i, ia, ja, up;
+			int i, ia, hpdWidth, hpdUpper;
 			Graphics gr = null;
 			string str;
-			Font fnt, fn;
+			Font labelFont, titleFont;
 			Pen pn;
 			Brush br;
-			Brush fll = null;
-			int widthF,heightF;
+			Brush fill = null;
+			int width,height;
 			double x, sum;
-			int max, count;
+			int lower, hpdLower;
 			double ddd,kkk;
-			fnt = null;
-            fn = null;
+			labelFont = null;
+            titleFont = null;
             pn = null;
             br = null;
 			str = null;
 
-			widthF = pictureBox1.Width;
-			heightF = pictureBox1.Height;
+			width = pictureBox1.Width;
+			height = pictureBox1.Height;
 
 			// Each draw replaces the picture box image with a fresh bitmap the size of the box.
 			// That image is what Save writes out.
 			if(pictureBox1.Image != null)
 				pictureBox1.Image.Dispose();
-			pictureBox1.Image = new Bitmap(widthF, heightF);
+			pictureBox1.Image = new Bitmap(width, height);
 			gr = Graphics.FromImage(pictureBox1.Image);
 
-			fll = new SolidBrush(Color.White);
-			gr.FillRectangle(fll, 0, 0, widthF, heightF);
-			fll.Dispose();
+			fill = new SolidBrush(Color.White);
+			gr.FillRectangle(fill, 0, 0, width, height);
+			fill.Dispose();
 
 			// These must be set before any x_pos or y_pos call below, because both read them.
-			xL = 0.05 * widthF;
-			xR = 0.95 * widthF;
-			yB = 0.9 * heightF;
-			yT = 0.2 * heightF;
+			xL = 0.05 * width;
+			xR = 0.95 * width;
+			yB = 0.9 * height;
+			yT = 0.2 * height;
 
 			pn = new Pen(Color.Black);
 			pn.Width = 2;
@@ -321,30 +321,30 @@ namespace SDTSimple
 
 			// Font size equals the pixel height of 0.03 plot units, for example 0.03 * 214.9 ≈ 6.4
 			// with height 307. Text therefore scales with the picture box.
-			fnt = new Font("ＭＳ ゴシック", 
+			labelFont = new Font("ＭＳ ゴシック", 
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
 			ddd = Module1.dMin;
 			str = ddd.ToString("F2");
-			SizeF size2 = gr.MeasureString(str, fnt);
+			SizeF sizeMin = gr.MeasureString(str, labelFont);
 			// Centres the label under its tick by shifting left half the measured width. y = -0.03
 			// puts it just below the tick ends at -0.02.
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.0) - sizeMin.Width/2), (float)y_pos(-0.03));
 
 			ddd = Module1.dMax;
 			str = ddd.ToString("F2");
-			SizeF size1 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
+			SizeF sizeMax = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(1.0) - sizeMax.Width/2), (float)y_pos(-0.03));
 
-			ja = Module1.gridSteps;
-			max = 0;
-			count = 0;
-			up = 0;
+			hpdWidth = Module1.gridSteps;
+			lower = 0;
+			hpdLower = 0;
+			hpdUpper = 0;
 			x = Module1.dPosterior[0];
-			// Search for the narrowest interval: at each lower index max, x is the sum from index
-			// 0 through max. ia walks down from gridSteps, adding values, until the upper tail reaches
-			// 0.05 - x. The pair with the smallest ia - max is kept. The loop stops once the lower
+			// Search for the narrowest interval: for each lower index, x is the sum from index
+			// 0 through lower. ia walks down from gridSteps, adding values, until the upper tail reaches
+			// 0.05 - x. The pair with the smallest ia - lower is kept. The loop stops once the lower
 			// tail alone reaches 0.05.
 			while(x < 0.05) {
 				ia = Module1.gridSteps;
@@ -356,28 +356,28 @@ namespace SDTSimple
 					sum = sum + Module1.dPosterior[ia];
 				}
 				// Strict comparison, so on a tie in width the earlier, lower start is kept.
-				if(ja > (ia - max)) {
-					count = max;
-					up = ia;
-					ja = up - count;
+				if(hpdWidth > (ia - lower)) {
+					hpdLower = lower;
+					hpdUpper = ia;
+					hpdWidth = hpdUpper - hpdLower;
 				}
-				max = max + 1;
-				x = x + Module1.dPosterior[max];
+				lower = lower + 1;
+				x = x + Module1.dPosterior[lower];
 			}
 
-			ddd = Module1.dValue(count);
+			ddd = Module1.dValue(hpdLower);
 			str = ddd.ToString("F2");
-			SizeF size3 = gr.MeasureString(str, fnt);
-			// Index count divided by gridSteps gives its position on the 0..1 axis, so index gridSteps falls at
+			SizeF sizeLower = gr.MeasureString(str, labelFont);
+			// Index hpdLower divided by gridSteps gives its position on the 0..1 axis, so index gridSteps falls at
 			// the right axis end.
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.gridSteps) - size3.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(-0.02));
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.dValue(up);
+			ddd = Module1.dValue(hpdUpper);
 			str = ddd.ToString("F2");
-			SizeF size4 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.gridSteps) - size4.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(-0.02));
+			SizeF sizeUpper = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
 			x = Module1.dPosterior[0];
@@ -393,23 +393,23 @@ namespace SDTSimple
 			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			str = ddd.ToString("F2");
-			SizeF size5 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - size5.Width/2), (float)y_pos(-0.03));
+			SizeF sizeMedian = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2), (float)y_pos(-0.03));
 
 			// Title font is the height of 0.05 units, larger than the tick labels.
-			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
+			titleFont = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
 
 			str = "Posterior Distribution of d'";
-			SizeF size6 = gr.MeasureString(str, fn);
-			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
+			SizeF sizeTitle = gr.MeasureString(str, titleFont);
+			gr.DrawString(str, titleFont, br, (float)((float)x_pos(0.5) - sizeTitle.Width/2), (float)y_pos(1.25));
 
-			kkk = Module1.dValue(up);
+			kkk = Module1.dValue(hpdUpper);
 			ddd = Module1.dValue(ia);
-			x = Module1.dValue(count);
+			x = Module1.dValue(hpdLower);
 			str = "Median = " + ddd.ToString("F2") + "     " + 
 				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
-			SizeF size7 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
+			SizeF sizeSummary = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.5) - sizeSummary.Width/2), (float)y_pos(1.15));
 
 			// The tallest value over indices 0 to gridSteps is the divisor below, so the highest point of
 			// the curve lands at y = 1.
@@ -427,8 +427,8 @@ namespace SDTSimple
 			}
 			gr.Dispose();
 			pn.Dispose();
-			fnt.Dispose();
-			fn.Dispose();
+			labelFont.Dispose();
+			titleFont.Dispose();
 			br.Dispose();
 		}
 
@@ -437,39 +437,39 @@ namespace SDTSimple
 		/// place of dPosterior, dMin, dMax and dValue.
 		/// </summary>
 		unsafe public void DrawK_distri() {
-			int i, ia, ja, up;
+			int i, ia, hpdWidth, hpdUpper;
 			Graphics gr = null;
 			string str;
-			Font fnt, fn;
+			Font labelFont, titleFont;
 			Pen pn;
 			Brush br;
-			Brush fll = null;
-			int widthF,heightF;
+			Brush fill = null;
+			int width,height;
 			double x, sum;
-			int max, count;
+			int lower, hpdLower;
 			double ddd,kkk;
-			fnt = null;
-            fn = null;
+			labelFont = null;
+            titleFont = null;
             pn = null;
             br = null;
 			str = null;
 
-			widthF = pictureBox1.Width;
-			heightF = pictureBox1.Height;
+			width = pictureBox1.Width;
+			height = pictureBox1.Height;
 
 			if(pictureBox1.Image != null)
 				pictureBox1.Image.Dispose();
-			pictureBox1.Image = new Bitmap(widthF, heightF);
+			pictureBox1.Image = new Bitmap(width, height);
 			gr = Graphics.FromImage(pictureBox1.Image);
 
-			fll = new SolidBrush(Color.White);
-			gr.FillRectangle(fll, 0, 0, widthF, heightF);
-			fll.Dispose();
+			fill = new SolidBrush(Color.White);
+			gr.FillRectangle(fill, 0, 0, width, height);
+			fill.Dispose();
 
-			xL = 0.05 * widthF;
-			xR = 0.95 * widthF;
-			yB = 0.9 * heightF;
-			yT = 0.2 * heightF;
+			xL = 0.05 * width;
+			xR = 0.95 * width;
+			yB = 0.9 * height;
+			yT = 0.2 * height;
 
 			pn = new Pen(Color.Black);
 			pn.Width = 2;
@@ -478,24 +478,24 @@ namespace SDTSimple
 			gr.DrawLine(pn, x_pos(0.0), (int)y_pos(0.0), x_pos(0.0), (int)y_pos(-0.02));
 			gr.DrawLine(pn, x_pos(1.0), (int)y_pos(0.0), x_pos(1.0), (int)y_pos(-0.02));
 
-			fnt = new Font("ＭＳ ゴシック", 
+			labelFont = new Font("ＭＳ ゴシック", 
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
 			ddd = Module1.kMin;
 			str = ddd.ToString("F2");
-			SizeF size2 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.0) - size2.Width/2), (float)y_pos(-0.03));
+			SizeF sizeMin = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.0) - sizeMin.Width/2), (float)y_pos(-0.03));
 
 			ddd = Module1.kMax;
 			str = ddd.ToString("F2");
-			SizeF size1 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(1.0) - size1.Width/2), (float)y_pos(-0.03));
+			SizeF sizeMax = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(1.0) - sizeMax.Width/2), (float)y_pos(-0.03));
 
-			ja = Module1.gridSteps;
-			max = 0;
-			count = 0;
-			up = 0;
+			hpdWidth = Module1.gridSteps;
+			lower = 0;
+			hpdLower = 0;
+			hpdUpper = 0;
 			x = Module1.kPosterior[0];
 			while(x < 0.05) {
 				ia = Module1.gridSteps;
@@ -504,26 +504,26 @@ namespace SDTSimple
 					ia = ia - 1;
 					sum = sum + Module1.kPosterior[ia];
 				}
-				if(ja > (ia - max)) {
-					count = max;
-					up = ia;
-					ja = up - count;
+				if(hpdWidth > (ia - lower)) {
+					hpdLower = lower;
+					hpdUpper = ia;
+					hpdWidth = hpdUpper - hpdLower;
 				}
-				max = max + 1;
-				x = x + Module1.kPosterior[max];
+				lower = lower + 1;
+				x = x + Module1.kPosterior[lower];
 			}
 
-			ddd = Module1.kValue(count);
+			ddd = Module1.kValue(hpdLower);
 			str = ddd.ToString("F2");
-			SizeF size3 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)count/(double)Module1.gridSteps) - size3.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)count/(double)Module1.gridSteps), (int)y_pos(-0.02));
+			SizeF sizeLower = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.kValue(up);
+			ddd = Module1.kValue(hpdUpper);
 			str = ddd.ToString("F2");
-			SizeF size4 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)up/(double)Module1.gridSteps) - size4.Width/2), (float)y_pos(-0.03));
-			gr.DrawLine(pn, x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)up/(double)Module1.gridSteps), (int)y_pos(-0.02));
+			SizeF sizeUpper = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2), (float)y_pos(-0.03));
+			gr.DrawLine(pn, x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
 			x = Module1.kPosterior[0];
@@ -537,22 +537,22 @@ namespace SDTSimple
 			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			str = ddd.ToString("F2");
-			SizeF size5 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - size5.Width/2), (float)y_pos(-0.03));
+			SizeF sizeMedian = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2), (float)y_pos(-0.03));
 
-			fn = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
+			titleFont = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
 
 			str = "Posterior Distribution of k";
-			SizeF size6 = gr.MeasureString(str, fn);
-			gr.DrawString(str, fn, br, (float)((float)x_pos(0.5) - size6.Width/2), (float)y_pos(1.25));
+			SizeF sizeTitle = gr.MeasureString(str, titleFont);
+			gr.DrawString(str, titleFont, br, (float)((float)x_pos(0.5) - sizeTitle.Width/2), (float)y_pos(1.25));
 
-			kkk = Module1.kValue(up);
+			kkk = Module1.kValue(hpdUpper);
 			ddd = Module1.kValue(ia);
-			x = Module1.kValue(count);
+			x = Module1.kValue(hpdLower);
 			str = "Median = " + ddd.ToString("F2") + "     " + 
 				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
-			SizeF size7 = gr.MeasureString(str, fnt);
-			gr.DrawString(str, fnt, br, (float)((float)x_pos(0.5) - size7.Width/2), (float)y_pos(1.15));
+			SizeF sizeSummary = gr.MeasureString(str, labelFont);
+			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.5) - sizeSummary.Width/2), (float)y_pos(1.15));
 
 			x = 0.0;
 			for(i=0; i<(Module1.gridSteps+1); i++) {
@@ -566,8 +566,8 @@ namespace SDTSimple
 			}
 			gr.Dispose();
 			pn.Dispose();
-			fnt.Dispose();
-			fn.Dispose();
+			labelFont.Dispose();
+			titleFont.Dispose();
 			br.Dispose();
 		}
 
