@@ -274,7 +274,7 @@ namespace SDTSimple
 			return yy;
 		}
 
-		unsafe public void DrawD_distri() {
+		public void DrawD_distri() {
 			int i, ia, hpdWidth, hpdUpper;
 			Graphics gr = null;
 			string str;
@@ -285,7 +285,6 @@ namespace SDTSimple
 			int width,height;
 			double x, sum;
 			int lower, hpdLower;
-			double ddd,kkk;
 			labelFont = null;
             titleFont = null;
             pn = null;
@@ -325,17 +324,15 @@ namespace SDTSimple
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
-			ddd = Module1.dMin;
-			str = ddd.ToString("F2");
+			str = Module1.dMin.ToString("F2");
 			SizeF sizeMin = gr.MeasureString(str, labelFont);
 			// Centres the label under its tick by shifting left half the measured width. y = -0.03
 			// puts it just below the tick ends at -0.02.
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.0) - sizeMin.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos(0.0) - sizeMin.Width/2, (float)y_pos(-0.03));
 
-			ddd = Module1.dMax;
-			str = ddd.ToString("F2");
+			str = Module1.dMax.ToString("F2");
 			SizeF sizeMax = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(1.0) - sizeMax.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos(1.0) - sizeMax.Width/2, (float)y_pos(-0.03));
 
 			hpdWidth = Module1.gridSteps;
 			lower = 0;
@@ -365,18 +362,16 @@ namespace SDTSimple
 				x = x + Module1.dPosterior[lower];
 			}
 
-			ddd = Module1.dValue(hpdLower);
-			str = ddd.ToString("F2");
+			str = Module1.dValue(hpdLower).ToString("F2");
 			SizeF sizeLower = gr.MeasureString(str, labelFont);
 			// Index hpdLower divided by gridSteps gives its position on the 0..1 axis, so index gridSteps falls at
 			// the right axis end.
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2, (float)y_pos(-0.03));
 			gr.DrawLine(pn, x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.dValue(hpdUpper);
-			str = ddd.ToString("F2");
+			str = Module1.dValue(hpdUpper).ToString("F2");
 			SizeF sizeUpper = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2, (float)y_pos(-0.03));
 			gr.DrawLine(pn, x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
@@ -388,28 +383,23 @@ namespace SDTSimple
 				x = x + Module1.dPosterior[ia];
 			}
 
-			ddd = Module1.dValue(ia);
-
 			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			str = ddd.ToString("F2");
+			str = Module1.dValue(ia).ToString("F2");
 			SizeF sizeMedian = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2, (float)y_pos(-0.03));
 
 			// Title font is the height of 0.05 units, larger than the tick labels.
 			titleFont = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
 
 			str = "Posterior Distribution of d'";
 			SizeF sizeTitle = gr.MeasureString(str, titleFont);
-			gr.DrawString(str, titleFont, br, (float)((float)x_pos(0.5) - sizeTitle.Width/2), (float)y_pos(1.25));
+			gr.DrawString(str, titleFont, br, x_pos(0.5) - sizeTitle.Width/2, (float)y_pos(1.25));
 
-			kkk = Module1.dValue(hpdUpper);
-			ddd = Module1.dValue(ia);
-			x = Module1.dValue(hpdLower);
-			str = "Median = " + ddd.ToString("F2") + "     " + 
-				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
+			str = "Median = " + Module1.dValue(ia).ToString("F2") + "     " + 
+				 "95% HPD = [" + Module1.dValue(hpdLower).ToString("F2") + ", " + Module1.dValue(hpdUpper).ToString("F2") + "]";
 			SizeF sizeSummary = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.5) - sizeSummary.Width/2), (float)y_pos(1.15));
+			gr.DrawString(str, labelFont, br, x_pos(0.5) - sizeSummary.Width/2, (float)y_pos(1.15));
 
 			// The tallest value over indices 0 to gridSteps is the divisor below, so the highest point of
 			// the curve lands at y = 1.
@@ -436,7 +426,7 @@ namespace SDTSimple
 		/// Same layout and interval search as DrawD_distri. It reads Module1.kPosterior, kMin, kMax and kValue in
 		/// place of dPosterior, dMin, dMax and dValue.
 		/// </summary>
-		unsafe public void DrawK_distri() {
+		public void DrawK_distri() {
 			int i, ia, hpdWidth, hpdUpper;
 			Graphics gr = null;
 			string str;
@@ -447,7 +437,6 @@ namespace SDTSimple
 			int width,height;
 			double x, sum;
 			int lower, hpdLower;
-			double ddd,kkk;
 			labelFont = null;
             titleFont = null;
             pn = null;
@@ -482,15 +471,13 @@ namespace SDTSimple
 					   (float)(y_pos(0.0) - y_pos(0.03)));
 			br = new SolidBrush(Color.Black);
 
-			ddd = Module1.kMin;
-			str = ddd.ToString("F2");
+			str = Module1.kMin.ToString("F2");
 			SizeF sizeMin = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.0) - sizeMin.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos(0.0) - sizeMin.Width/2, (float)y_pos(-0.03));
 
-			ddd = Module1.kMax;
-			str = ddd.ToString("F2");
+			str = Module1.kMax.ToString("F2");
 			SizeF sizeMax = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(1.0) - sizeMax.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos(1.0) - sizeMax.Width/2, (float)y_pos(-0.03));
 
 			hpdWidth = Module1.gridSteps;
 			lower = 0;
@@ -513,16 +500,14 @@ namespace SDTSimple
 				x = x + Module1.kPosterior[lower];
 			}
 
-			ddd = Module1.kValue(hpdLower);
-			str = ddd.ToString("F2");
+			str = Module1.kValue(hpdLower).ToString("F2");
 			SizeF sizeLower = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)hpdLower/(double)Module1.gridSteps) - sizeLower.Width/2, (float)y_pos(-0.03));
 			gr.DrawLine(pn, x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdLower/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			ddd = Module1.kValue(hpdUpper);
-			str = ddd.ToString("F2");
+			str = Module1.kValue(hpdUpper).ToString("F2");
 			SizeF sizeUpper = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)hpdUpper/(double)Module1.gridSteps) - sizeUpper.Width/2, (float)y_pos(-0.03));
 			gr.DrawLine(pn, x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)hpdUpper/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
 			ia = 0;
@@ -532,27 +517,22 @@ namespace SDTSimple
 				x = x + Module1.kPosterior[ia];
 			}
 
-			ddd = Module1.kValue(ia);
-
 			gr.DrawLine(pn, x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(0.0), x_pos((double)ia/(double)Module1.gridSteps), (int)y_pos(-0.02));
 
-			str = ddd.ToString("F2");
+			str = Module1.kValue(ia).ToString("F2");
 			SizeF sizeMedian = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2), (float)y_pos(-0.03));
+			gr.DrawString(str, labelFont, br, x_pos((double)ia/(double)Module1.gridSteps) - sizeMedian.Width/2, (float)y_pos(-0.03));
 
 			titleFont = new Font("ＭＳ ゴシック", (float)(y_pos(0.0) - y_pos(0.05)));
 
 			str = "Posterior Distribution of k";
 			SizeF sizeTitle = gr.MeasureString(str, titleFont);
-			gr.DrawString(str, titleFont, br, (float)((float)x_pos(0.5) - sizeTitle.Width/2), (float)y_pos(1.25));
+			gr.DrawString(str, titleFont, br, x_pos(0.5) - sizeTitle.Width/2, (float)y_pos(1.25));
 
-			kkk = Module1.kValue(hpdUpper);
-			ddd = Module1.kValue(ia);
-			x = Module1.kValue(hpdLower);
-			str = "Median = " + ddd.ToString("F2") + "     " + 
-				 "95% HPD = [" + x.ToString("F2") + ", " + kkk.ToString("F2") + "]";
+			str = "Median = " + Module1.kValue(ia).ToString("F2") + "     " + 
+				 "95% HPD = [" + Module1.kValue(hpdLower).ToString("F2") + ", " + Module1.kValue(hpdUpper).ToString("F2") + "]";
 			SizeF sizeSummary = gr.MeasureString(str, labelFont);
-			gr.DrawString(str, labelFont, br, (float)((float)x_pos(0.5) - sizeSummary.Width/2), (float)y_pos(1.15));
+			gr.DrawString(str, labelFont, br, x_pos(0.5) - sizeSummary.Width/2, (float)y_pos(1.15));
 
 			x = 0.0;
 			for(i=0; i<(Module1.gridSteps+1); i++) {
